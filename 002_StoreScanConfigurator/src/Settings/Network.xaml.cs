@@ -1,0 +1,29 @@
+using System.Windows;
+using System.Windows.Controls;
+using DataObjects;
+
+namespace StoreScanConfigurator.Settings
+{
+    /// <summary>
+    /// Interaction logic for Network.xaml
+    /// </summary>
+    public partial class Network : UserControl
+    {
+        public Network()
+        {
+            InitializeComponent();
+        }
+
+        private void UserControl_Loaded(object sender, RoutedEventArgs e)
+        {
+
+            // Set on every Loaded rather than in the constructor, so the page binds to the working
+            // config current when shown; MainWindow._this must already be assigned by then.
+            check_DHCP.DataContext = MainWindow._this._workingDeviceConfig;
+            tbx_DefaultGateway.DataContext = MainWindow._this._workingDeviceConfig;
+            tbx_DeviceIP.DataContext = MainWindow._this._workingDeviceConfig;
+            tbx_NetworkInfo.DataContext = MainWindow._this._workingDeviceConfig;
+            tbx_SubnetMask.DataContext = MainWindow._this._workingDeviceConfig;
+        }
+    }
+}
