@@ -11,7 +11,7 @@ using System.Security.Cryptography;
 using System.Text;
 using Newtonsoft.Json.Linq;
 
-using DataObjects;
+using static DataObjects;
 using System.Windows;
 using Ionic.Zip;
 using QRCoder;

@@ -11,7 +11,7 @@ using System.Threading;
 using System.Windows.Media;
 using Ionic.Zip;
 using StoreScanConfigurator.App_Code;
-using DataObjects;
+using static DataObjects;
 using Newtonsoft.Json.Linq;
 using Newtonsoft.Json;
 using System.Linq;
@@ -333,7 +333,7 @@ namespace StoreScanConfigurator
                 SlideshowInterval = 6000,
                 ProductDisplayDuration = 15000,
                 PriceRequestTimeout = 3000,
-                WebServiceOption = WebServiceOption.Trax,
+                WebServiceOption = WebServiceOption.StoreScanServer,
                 Protocol = "HTTP",
                 SetAppAsLauncher = false,
                 UpdateIndexUrl = ""

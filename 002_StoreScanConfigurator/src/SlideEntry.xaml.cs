@@ -1,4 +1,4 @@
-using DataObjects;
+using static DataObjects;
 using System;
 using System.IO;
 using System.Linq;
@@ -41,7 +41,7 @@ namespace StoreScanConfigurator
 
                 _fileInfo = new FileInfo(_mediaObj.mediaPath);
                 tbx_MediaFile.Text = _fileInfo.Name;
-                if(_mediaObj.mediaType == MediaType.video)
+                if(_mediaObj.mediaType == MediaType.Video)
                 {
                     // For a video, the detected length replaces the stored duration, and the box
                     // is locked so it cannot be edited.

@@ -1,4 +1,4 @@
-using DataObjects;
+using static DataObjects;
 using System;
 using System.IO;
 using System.Windows;
@@ -37,7 +37,7 @@ namespace StoreScanConfigurator
                 FileInfo fi = new FileInfo(filepath);
                 lbl_FileName.Content = fi.Name;
 
-                if (type == MediaType.image)
+                if (type == MediaType.Image)
                 {
                     //show image
                     _bmpSrc = BitmapFrame.Create(new Uri(filepath), BitmapCreateOptions.None, BitmapCacheOption.OnLoad);
@@ -48,7 +48,7 @@ namespace StoreScanConfigurator
                     img_View.Visibility = Visibility.Visible;
 
                 }
-                else if (type == MediaType.video)
+                else if (type == MediaType.Video)
                 {
                     //play video
                     _media.media_Main.Source = new Uri(filepath);

@@ -1,4 +1,4 @@
-using DataObjects;
+using static DataObjects;
 using Microsoft.Win32;
 using System;
 using System.Collections.Generic;
@@ -155,7 +155,7 @@ namespace StoreScanConfigurator.Settings
             var result = new MediaObj
             {
                 mediaPath = filePath,
-                mediaType = MediaType.VIDEO,
+                mediaType = MediaType.Video,
                 duration = 0
             };
 
@@ -179,7 +179,7 @@ namespace StoreScanConfigurator.Settings
             var result = new MediaObj
             {
                 mediaPath = filePath,
-                mediaType = MediaType.IMAGE,
+                mediaType = MediaType.Image,
                 duration = 6000 //ms
             };
 
@@ -497,7 +497,7 @@ namespace StoreScanConfigurator.Settings
                     AppConfig.scanForPriceImage = new MediaObj
                     {
                         mediaPath = file,
-                        mediaType = MediaType.IMAGE
+                        mediaType = MediaType.Image
                     };
                 }
             }
@@ -519,7 +519,7 @@ namespace StoreScanConfigurator.Settings
                     AppConfig.productBackColorImage = new MediaObj
                     {
                         mediaPath = file,
-                        mediaType = MediaType.IMAGE
+                        mediaType = MediaType.Image
                     };
                 }
             }

@@ -8,7 +8,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using Microsoft.WindowsAPICodePack.Dialogs;
-using DataObjects;
+using static DataObjects;
 using QRCoder;
 using System.Windows.Input;
 using Newtonsoft.Json;
@@ -206,10 +206,10 @@ namespace StoreScanConfigurator.Settings
                             readableFormat.Append("\t\t").Append(settingField).Append(":\"").Append(config.EnableWebRequestTimer.ToString()).Append("\",\r\n");
                             break;
                         case "BarcodeField":
-                            // In Demo mode the response field names are fixed literals, whatever
+                            // In StoreScanServer mode the response field names are fixed literals, whatever
                             // the config holds. ValidateSettings forces the same literals into the
                             // config.
-                            if (config.WebServiceOption == WebServiceOption.Demo)
+                            if (config.WebServiceOption == WebServiceOption.StoreScanServer)
                             {
                                 jsonBuilder.Append("\"15\":\"").Append("Barcode").Append("\"");
                                 readableFormat.Append("\t\t").Append(settingField).Append(":\"").Append("Barcode").Append("\",\r\n");
@@ -221,7 +221,7 @@ namespace StoreScanConfigurator.Settings
                             }
                             break;
                         case "NameField":
-                            if (config.WebServiceOption == WebServiceOption.Demo)
+                            if (config.WebServiceOption == WebServiceOption.StoreScanServer)
                             {
                                 jsonBuilder.Append("\"16\":\"").Append("Name").Append("\"");
                                 readableFormat.Append("\t\t").Append(settingField).Append(":\"").Append("Name").Append("\",\r\n");
@@ -233,7 +233,7 @@ namespace StoreScanConfigurator.Settings
                             }
                             break;
                         case "DetailDescField":
-                            if (config.WebServiceOption == WebServiceOption.Demo)
+                            if (config.WebServiceOption == WebServiceOption.StoreScanServer)
                             {
                                 jsonBuilder.Append("\"18\":\"").Append("DetailedDescription").Append("\"");
                                 readableFormat.Append("\t\t").Append(settingField).Append(":\"").Append("DetailedDescription").Append("\",\r\n");
@@ -245,7 +245,7 @@ namespace StoreScanConfigurator.Settings
                             }
                             break;
                         case "ActualPriceField":
-                            if (config.WebServiceOption == WebServiceOption.Demo)
+                            if (config.WebServiceOption == WebServiceOption.StoreScanServer)
                             {
                                 jsonBuilder.Append("\"19\":\"").Append("ActualPrice").Append("\"");
                                 readableFormat.Append("\t\t").Append(settingField).Append(":\"").Append("ActualPrice").Append("\",\r\n");
@@ -257,7 +257,7 @@ namespace StoreScanConfigurator.Settings
                             }
                             break;
                         case "RetailPriceField":
-                            if (config.WebServiceOption == WebServiceOption.Demo)
+                            if (config.WebServiceOption == WebServiceOption.StoreScanServer)
                             {
                                 jsonBuilder.Append("\"20\":\"").Append("RetailPrice").Append("\"");
                                 readableFormat.Append("\t\t").Append(settingField).Append(":\"").Append("RetailPrice").Append("\",\r\n");
@@ -269,7 +269,7 @@ namespace StoreScanConfigurator.Settings
                             }
                             break;
                         case "ProductImgField":
-                            if (config.WebServiceOption == WebServiceOption.Demo)
+                            if (config.WebServiceOption == WebServiceOption.StoreScanServer)
                             {
                                 jsonBuilder.Append("\"21\":\"").Append("ProductImageUrl").Append("\"");
                                 readableFormat.Append("\t\t").Append(settingField).Append(":\"").Append("ProductImageUrl").Append("\",\r\n");
@@ -281,7 +281,7 @@ namespace StoreScanConfigurator.Settings
                             }
                             break;
                         case "PromoDescField":
-                            if (config.WebServiceOption == WebServiceOption.Demo)
+                            if (config.WebServiceOption == WebServiceOption.StoreScanServer)
                             {
                                 jsonBuilder.Append("\"22\":\"").Append("PromoDescription").Append("\"");
                                 readableFormat.Append("\t\t").Append(settingField).Append(":\"").Append("PromoDescription").Append("\",\r\n");
@@ -318,9 +318,9 @@ namespace StoreScanConfigurator.Settings
                             break;
                         case "WebServiceOption":
                             // This writes back to the shared working config. After one generation,
-                            // Off becomes UserDefined for the rest of the session.
-                            if (config.WebServiceOption == WebServiceOption.Off)
-                                config.WebServiceOption = WebServiceOption.UserDefined;
+                            // None becomes CustomDevelopment for the rest of the session.
+                            if (config.WebServiceOption == WebServiceOption.None)
+                                config.WebServiceOption = WebServiceOption.CustomDevelopment;
                             jsonBuilder.Append("\"30\":\"").Append(config.WebServiceOption.ToString()).Append("\"");
                             readableFormat.Append("\t\t").Append(settingField).Append(":\"").Append(config.WebServiceOption).Append("\",\r\n");
                             break;
@@ -448,10 +448,16 @@ namespace StoreScanConfigurator.Settings
 
             PdfSharp.Drawing.XGraphics gfx = PdfSharp.Drawing.XGraphics.FromPdfPage(page);
             PdfSharp.Drawing.Layout.XTextFormatter tf = new PdfSharp.Drawing.Layout.XTextFormatter(gfx);
-            PdfSharp.Drawing.XFont font = new PdfSharp.Drawing.XFont("Arial", 9, PdfSharp.Drawing.XFontStyle.Regular);
+            // The served PDFsharp is its Core build, which reads the installed Windows fonts only
+            // when told to.
+            PdfSharp.Fonts.GlobalFontSettings.UseWindowsFontsUnderWindows = true;
+            PdfSharp.Drawing.XFont font = new PdfSharp.Drawing.XFont("Arial", 9, PdfSharp.Drawing.XFontStyleEx.Regular);
             PdfSharp.Drawing.XStringFormat format = new PdfSharp.Drawing.XStringFormat();
 
-            PdfSharp.Drawing.XImage xImage = PdfSharp.Drawing.XImage.FromGdiPlusImage(qrImage);
+            MemoryStream qrStream = new MemoryStream();
+            qrImage.Save(qrStream, System.Drawing.Imaging.ImageFormat.Png);
+            qrStream.Position = 0;
+            PdfSharp.Drawing.XImage xImage = PdfSharp.Drawing.XImage.FromStream(qrStream);
 
             // This converts pixels to PDF points at 72 per inch. For example, 100 px at 96 dpi
             // gives 100*72/96 = 75 pt. Both width and height divide by the horizontal resolution.
@@ -596,7 +602,7 @@ namespace StoreScanConfigurator.Settings
                     config.WebRequestURL = "https://pricecheck.example:5443/api/v1/GetProduct?Barcode=<Barcode>";
                 }
 
-                if (config.WebServiceOption == WebServiceOption.Demo)
+                if (config.WebServiceOption == WebServiceOption.StoreScanServer)
                 {
                     config.BarcodeField = "Barcode";
                     config.NameField = "Name";
@@ -610,12 +616,12 @@ namespace StoreScanConfigurator.Settings
                     config.ProductImgField = "ProductImageUrl";
                     config.PromoDescField = "PromoDescription";
                 }
-                else if (config.WebServiceOption == WebServiceOption.Off)
+                else if (config.WebServiceOption == WebServiceOption.None)
                 {
-                    config.WebServiceOption = WebServiceOption.UserDefined;
+                    config.WebServiceOption = WebServiceOption.CustomDevelopment;
                 }
 
-                // This check runs after the Demo defaults are applied, so in Demo mode it always
+                // This check runs after the StoreScanServer defaults are applied, so in that mode it always
                 // passes.
                 if (string.IsNullOrEmpty(config.BarcodeField) || string.IsNullOrEmpty(config.NameField) || string.IsNullOrEmpty(config.ActualPriceField))
                 {

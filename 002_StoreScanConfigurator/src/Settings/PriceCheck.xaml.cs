@@ -1,4 +1,4 @@
-using DataObjects;
+using static DataObjects;
 using System;
 using System.Threading;
 using System.Windows;
@@ -112,7 +112,7 @@ namespace StoreScanConfigurator.Settings
                     {
                         switch (MainWindow._this._workingDeviceConfig.WebServiceOption)
                         {
-                            case WebServiceOption.StoreScan:
+                            case WebServiceOption.StoreScanServer:
                                 radio_StoreScanServer.IsChecked = true;
                                 break;
                             case WebServiceOption.CustomDevelopment:
@@ -213,7 +213,7 @@ namespace StoreScanConfigurator.Settings
                 radio_CustomDevelopment.IsChecked = false;
             }
             ShowHideCustomDevOptions(false);
-            MainWindow._this._workingDeviceConfig.WebServiceOption = WebServiceOption.StoreScan;
+            MainWindow._this._workingDeviceConfig.WebServiceOption = WebServiceOption.StoreScanServer;
         }
 
         private void Radio_CustomDevelopment_Checked(object sender, RoutedEventArgs e)

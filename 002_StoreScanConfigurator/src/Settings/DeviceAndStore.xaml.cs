@@ -1,15 +1,15 @@
 using System.Windows;
 using System.Windows.Controls;
-using DataObjects;
+using static DataObjects;
 
 namespace StoreScanConfigurator.Settings
 {
     /// <summary>
-    /// Interaction logic for Network.xaml
+    /// Interaction logic for DeviceAndStore.xaml
     /// </summary>
-    public partial class Network : UserControl
+    public partial class DeviceAndStore : UserControl
     {
-        public Network()
+        public DeviceAndStore()
         {
             InitializeComponent();
         }
@@ -24,6 +24,8 @@ namespace StoreScanConfigurator.Settings
             tbx_DeviceIP.DataContext = MainWindow._this._workingDeviceConfig;
             tbx_NetworkInfo.DataContext = MainWindow._this._workingDeviceConfig;
             tbx_SubnetMask.DataContext = MainWindow._this._workingDeviceConfig;
+            tbx_Dns1.DataContext = MainWindow._this._workingDeviceConfig;
+            tbx_Dns2.DataContext = MainWindow._this._workingDeviceConfig;
         }
     }
 }
