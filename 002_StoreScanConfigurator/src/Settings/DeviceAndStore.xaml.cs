@@ -26,6 +26,13 @@ namespace StoreScanConfigurator.Settings
             tbx_SubnetMask.DataContext = MainWindow._this._workingDeviceConfig;
             tbx_Dns1.DataContext = MainWindow._this._workingDeviceConfig;
             tbx_Dns2.DataContext = MainWindow._this._workingDeviceConfig;
+            tbx_StoreName.DataContext = MainWindow._this._workingDeviceConfig;
+            tbx_StoreNumber.DataContext = MainWindow._this._workingDeviceConfig;
+            tbx_DeviceNumber.DataContext = MainWindow._this._workingDeviceConfig;
+            tbx_PrinterPort.DataContext = MainWindow._this._workingDeviceConfig;
+            tbx_PrintWidth.DataContext = MainWindow._this._workingDeviceConfig;
+            tbx_UpdateIndexUrl.DataContext = MainWindow._this._workingDeviceConfig;
+            check_SetAppAsLauncher.DataContext = MainWindow._this._workingDeviceConfig;
         }
     }
 }
