@@ -30,6 +30,7 @@ namespace StoreScanConfigurator
         private string _selectedSettings;
         private bool _initialLoad;
         private Grid _blackOut;
+        private SchedulePayload _schedule;
 
         public DeviceConfig _workingDeviceConfig;
         public DeviceConfig _originalDeviceConfig;
@@ -49,6 +50,9 @@ namespace StoreScanConfigurator
             InitializeComponent();
             _this = this;
             _initialLoad = true;
+
+            // The EULA choice, the last used folders and the design guide are kept here.
+            Directory.CreateDirectory(AppConfig.publicDocPath);
 
             // Eula dialog
             // If this returns false they didnt agree to the EULA and we will close the configurator tool
@@ -410,6 +414,7 @@ namespace StoreScanConfigurator
                 }
 
                 // Setup the version via schedule.json if it exists
+                _schedule = null;
                 string path = new StringBuilder().Append(AppConfig.tempPath).Append("schedule.json").ToString();
                 if (File.Exists(path))
                 {
@@ -422,7 +427,8 @@ namespace StoreScanConfigurator
                         if (!String.IsNullOrEmpty(json))
                         {
                             schedule = JsonConvert.DeserializeObject<SchedulePayload>(json);
-                            _output.SetUpdateDateTime(schedule.UpdateDate, schedule.UpdateTime);
+                            // LoadSelectedConfig applies it once Setup has created the Output page.
+                            _schedule = schedule;
                         }
                     }
                     catch (Exception ex)
@@ -474,8 +480,8 @@ namespace StoreScanConfigurator
                 // fails.
                 AppConfig.startingConfigFile = file;
 
-                // JSON - deviceconfiguration.json
-                if (file.EndsWith(".json", StringComparison.CurrentCultureIgnoreCase) && Path.GetFileName(file).ToLower() == "deviceconfiguration.json")
+                // JSON - deviceconfiguration.json or globalconfiguration.json, whose keys are a subset
+                if (file.EndsWith(".json", StringComparison.CurrentCultureIgnoreCase) && (Path.GetFileName(file).ToLower() == "deviceconfiguration.json" || Path.GetFileName(file).ToLower() == "globalconfiguration.json"))
                 {
                     // Initialize the config from parsed json
                     bool initSuccess = InitConfigFromFile(file);
@@ -528,6 +534,10 @@ namespace StoreScanConfigurator
                     // The export folder defaults to the folder the payload came from, with a
                     // trailing backslash.
                     _output.tbx_ExportToPath.Text = new StringBuilder().Append(info.DirectoryName).Append("\\").ToString();
+                    if (_schedule != null)
+                    {
+                        _output.SetUpdateDateTime(_schedule.UpdateDate, _schedule.UpdateTime);
+                    }
                 }));
             }
         }
@@ -900,7 +910,7 @@ namespace StoreScanConfigurator
         }
 
         /// <summary>
-        /// Builds the slideshow list and the two special images from the extracted AML_Slideshow
+        /// Builds the slideshow list and the two special images from the extracted VALBERIO_Slideshow
         /// folder. This needs _workingDeviceConfig to be set first, because it reads the
         /// scan-for-price flag and the video index URL.
         /// </summary>
@@ -912,7 +922,7 @@ namespace StoreScanConfigurator
                 AppConfig.slideshowMediaList = new List<MediaObj>();
                 MediaObj mediaObj = null;
 
-                string configPath = new StringBuilder().Append(AppConfig.tempPath).Append("AML_Slideshow\\").ToString();
+                string configPath = new StringBuilder().Append(AppConfig.tempPath).Append("VALBERIO_Slideshow\\").ToString();
 
                 string[] files = null;
 

@@ -95,7 +95,7 @@ namespace StoreScanConfigurator
             {
                 // Spaces become underscores, e.g. "my clip.mp4" becomes "my_clip.mp4". The copy
                 // overwrites an existing file of that name and leaves the source in place.
-                string fpath = _fileInfo.DirectoryName + _fileInfo.Name.Replace(" ", "_");
+                string fpath = Path.Combine(_fileInfo.DirectoryName, _fileInfo.Name.Replace(" ", "_"));
                 File.Copy(_fileInfo.FullName, fpath, true);
                 _fileInfo = new FileInfo(fpath);
                 _mediaObj.mediaPath = fpath;

@@ -539,10 +539,10 @@ namespace StoreScanConfigurator.Settings
 
         private void btn_ViewDesignGuide_Click(object sender, RoutedEventArgs e)
         {
-            // The guide is copied from the application's Resources folder to a shared documents
-            // folder the first time it is opened. An existing copy there is used as is.
+            // The guide is copied from the application's Resources folder to the program's public
+            // documents folder the first time it is opened. An existing copy there is used as is.
             String exeGuide = new StringBuilder().Append(AppConfig.exePath).Append("Resources\\Design_Guide.png").ToString();
-            String savedGuide = new StringBuilder().Append("C:\\Users\\Public\\Documents\\VALBERIO\\StoreScan Kiosk Configurator\\Design_Guide.png").ToString();
+            String savedGuide = new StringBuilder().Append(AppConfig.publicDocPath).Append("Design_Guide.png").ToString();
             bool hasImage = false;
             // Any failure while checking or copying is logged and treated as a missing image, so
             // the user sees the message instead of an exception.

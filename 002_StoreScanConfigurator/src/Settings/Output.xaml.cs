@@ -321,7 +321,9 @@ namespace StoreScanConfigurator.Settings
                             // None becomes CustomDevelopment for the rest of the session.
                             if (config.WebServiceOption == WebServiceOption.None)
                                 config.WebServiceOption = WebServiceOption.CustomDevelopment;
-                            jsonBuilder.Append("\"30\":\"").Append(config.WebServiceOption.ToString()).Append("\"");
+                            // The payload carries the option's number, which ProcessPayloadConfig
+                            // reads back; the readable text keeps its name.
+                            jsonBuilder.Append("\"30\":\"").Append(((int)config.WebServiceOption).ToString()).Append("\"");
                             readableFormat.Append("\t\t").Append(settingField).Append(":\"").Append(config.WebServiceOption).Append("\",\r\n");
                             break;
                         case "UpdateIndexUrl":
@@ -728,9 +730,9 @@ namespace StoreScanConfigurator.Settings
                             else
                             {
                                 // Video lines carry ",seconds" taken from the slide's duration
-                                // box. Non-numeric text throws here, and the outer catch only logs
-                                // it.
-                                vidDuration = Convert.ToInt32(aSlide.tbx_Duration.Text);
+                                // box, a length such as "12.48" rounded to whole seconds.
+                                // Non-numeric text throws here, and the outer catch only logs it.
+                                vidDuration = Convert.ToInt32(Convert.ToDouble(aSlide.tbx_Duration.Text));
                                 indexFileBuilder.Append(aSlide._fileInfo.Name).Append(",").Append(vidDuration).Append("\r\n");
                             }
 
