@@ -509,7 +509,13 @@ namespace StoreScanConfigurator
                     filename = new FileInfo(file).Name;
 
                     // Process all the temp files and update the UI accordingly
-                    ProcessTempFiles();
+                    if (ProcessTempFiles() == false)
+                    {
+                        MessageBox.Show("An error occurred while attempting to configure from zip file. Please try again.");
+                        ShowSelectStartup();
+                        HideLoading();
+                        return;
+                    }
                 }
             }
             catch (Exception ex)
@@ -1490,6 +1496,11 @@ namespace StoreScanConfigurator
                 stack_Settings.Children.Remove(_output);
                 _output = null;
             }
+
+            // Media of the previous payload
+            AppConfig.slideshowMediaList = new List<MediaObj>();
+            AppConfig.scanForPriceImage = null;
+            AppConfig.productBackColorImage = null;
         }
 
         /// <summary>

@@ -747,20 +747,23 @@ namespace StoreScanConfigurator.Settings
                     if (AppConfig.scanForPriceImage != null)
                     {
                         FileInfo scanFileInfo = new FileInfo(AppConfig.scanForPriceImage.mediaPath);
-                        File.Copy(AppConfig.scanForPriceImage.mediaPath, new StringBuilder().Append(slideshowPath).Append(scanFileInfo.Name).ToString());
+                        // Saved as "scan_for_price", the name by which the import knows this image.
+                        string scanName = "scan_for_price" + scanFileInfo.Extension;
+                        File.Copy(AppConfig.scanForPriceImage.mediaPath, new StringBuilder().Append(slideshowPath).Append(scanName).ToString());
 
                         // The scan and background images are listed after the slides, in that
                         // order. They use the same plain one-name-per-line form as images.
-                        indexFileBuilder.Append(scanFileInfo.Name).Append("\r\n");
+                        indexFileBuilder.Append(scanName).Append("\r\n");
                     }
 
                     // copy product back color image to temp zip path
                     if (AppConfig.productBackColorImage != null)
                     {
                         FileInfo screenFileInfo = new FileInfo(AppConfig.productBackColorImage.mediaPath);
-                        File.Copy(AppConfig.productBackColorImage.mediaPath, new StringBuilder().Append(slideshowPath).Append(screenFileInfo.Name).ToString());
+                        string screenName = "product_backcolor" + screenFileInfo.Extension;
+                        File.Copy(AppConfig.productBackColorImage.mediaPath, new StringBuilder().Append(slideshowPath).Append(screenName).ToString());
 
-                        indexFileBuilder.Append(screenFileInfo.Name).Append("\r\n");
+                        indexFileBuilder.Append(screenName).Append("\r\n");
                     }
 
                     if (indexFileBuilder.Length > 0)
