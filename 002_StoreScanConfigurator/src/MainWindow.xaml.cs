@@ -496,7 +496,8 @@ namespace StoreScanConfigurator
                 // Zip - Payload
                 else if (file.EndsWith(".zip"))
                 {
-                    bool initSuccess = InitFromZipFile(file);
+                    // Extract the payload, then process all the temp files and update the UI accordingly
+                    bool initSuccess = InitFromZipFile(file) && ProcessTempFiles();
                     if (initSuccess == false)
                     {
                         MessageBox.Show("An error occurred while attempting to configure from zip file. Please try again.");
@@ -507,15 +508,6 @@ namespace StoreScanConfigurator
 
                     // Set the "moniker" for Zip Output filename for later
                     filename = new FileInfo(file).Name;
-
-                    // Process all the temp files and update the UI accordingly
-                    if (ProcessTempFiles() == false)
-                    {
-                        MessageBox.Show("An error occurred while attempting to configure from zip file. Please try again.");
-                        ShowSelectStartup();
-                        HideLoading();
-                        return;
-                    }
                 }
             }
             catch (Exception ex)
