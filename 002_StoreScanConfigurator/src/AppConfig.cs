@@ -98,7 +98,7 @@ public static class AppConfig
             for (int i = 0; i < byteArray.Length; i++)
             {
                 int octet = int.Parse(parts[i]);
-                if (octet > 255)
+                if (octet > 255 || octet < 0)
                 {
                     return false;
                 }

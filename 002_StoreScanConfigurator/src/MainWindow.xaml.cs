@@ -1231,7 +1231,6 @@ namespace StoreScanConfigurator
                                             }
                                             else
                                             {
-                                                fileName = line;
                                                 duration = 6000;
                                             }
 

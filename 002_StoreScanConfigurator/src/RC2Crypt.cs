@@ -63,7 +63,7 @@ namespace StoreScanConfigurator
                     {
                         using (var streamReader = new StreamReader(cryptoStream, Encoding.Unicode))
                         {
-                            plainText = streamReader.ReadLine();
+                            plainText = streamReader.ReadToEnd();
                         }
                     }
                     decrypted = memoryStream.ToArray();

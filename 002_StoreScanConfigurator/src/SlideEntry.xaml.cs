@@ -54,7 +54,8 @@ namespace StoreScanConfigurator
 
         /// <summary>
         /// Opens the file muted and polls until its length is known, up to 200 checks 250 ms apart
-        /// (about 50 s). The length is returned in seconds as text, e.g. "12.48".
+        /// (about 50 s). The length is returned in seconds as text, e.g. "12.48". A length that is
+        /// still unknown gives the slide's stored duration. The player is closed afterwards.
         /// </summary>
         private string GetVideoDuration(string file)
         {
@@ -80,8 +81,9 @@ namespace StoreScanConfigurator
             }
             ply.Pause();
             ply.Position = new TimeSpan(0);
-            TimeSpan d = ply.NaturalDuration.TimeSpan;
+            TimeSpan d = ply.NaturalDuration.HasTimeSpan ? ply.NaturalDuration.TimeSpan : TimeSpan.FromMilliseconds(_mediaObj.duration);
             string duration = d.TotalSeconds.ToString();
+            ply.Close();
             ply = null;
             return duration;
         }

@@ -75,6 +75,13 @@ namespace StoreScanConfigurator.Tests
         }
 
         [Fact]
+        public void HardwareAddressIsGroupedInPairsWhateverItsSeparators()
+        {
+            Assert.Equal("a1:b2:c3:d4:e5:f6", GenericDataFunctions.AddColonsToMacAddr("a1b2c3d4e5f6"));
+            Assert.Equal("a1:b2:c3:d4:e5:f6", GenericDataFunctions.AddColonsToMacAddr("a1-b2-c3-d4-e5-f6"));
+        }
+
+        [Fact]
         public void LogExceptionAppendsUnderThePublicDocumentsFolder()
         {
             AppConfig.publicDocPath = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;

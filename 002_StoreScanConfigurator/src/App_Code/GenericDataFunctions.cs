@@ -511,11 +511,10 @@ namespace StoreScanConfigurator.App_Code {
 
         /// <summary>
         /// Builds a pair-grouped address, e.g. "a1b2c3d4e5f6" gives "a1:b2:c3:d4:e5:f6". Any colons
-        /// are stripped first, so the character loop only ever sees digits. Dashes are left in when
-        /// the input has no colon.
+        /// or dashes are stripped first, so the character loop only ever sees digits.
         /// </summary>
         public static string AddColonsToMacAddr(string strChars) {
-            if (strChars.IndexOf(':') != -1) {
+            if (strChars.IndexOf(':') != -1 || strChars.IndexOf('-') != -1) {
                 strChars = RemoveColonsFromMacAddr(strChars);
             }
 

@@ -36,8 +36,15 @@ namespace StoreScanConfigurator.Settings
 
             System.Windows.Forms.ColorDialog dialogColor = new System.Windows.Forms.ColorDialog();
             // The text box holds the colour without "#", because Color_TextChanged strips it. The
-            // "#" is added back here so FromHtml can parse the value.
-            dialogColor.Color = System.Drawing.ColorTranslator.FromHtml("#" + tbx.Text);
+            // "#" is added back here so FromHtml can parse the value. An empty or unreadable value
+            // leaves the dialog at its own default colour.
+            try
+            {
+                dialogColor.Color = System.Drawing.ColorTranslator.FromHtml("#" + tbx.Text);
+            }
+            catch
+            {
+            }
             dialogColor.FullOpen = true;
             if (dialogColor.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
@@ -112,10 +119,10 @@ namespace StoreScanConfigurator.Settings
                 for (int x = 0; x < mediaCount; x++)
                 {
                     int index = x;
-                    // The row id is "row" followed by a number from 0 to 2000. It is used both as
+                    // The row id is "row" followed by a new GUID's digits. It is used both as
                     // the entry's Name and as the remove button's Tag, which is how RemoveSlide
                     // finds the entry.
-                    rowId = new StringBuilder().Append("row").Append(Convert.ToInt32(rnd.NextDouble() * max).ToString()).ToString();
+                    rowId = new StringBuilder().Append("row").Append(Guid.NewGuid().ToString("N")).ToString();
 
                     var result = AppConfig.slideshowMediaList[index];
                     se = new SlideEntry(result);
@@ -149,7 +156,7 @@ namespace StoreScanConfigurator.Settings
             int max = 2000;
             String rowId = null;
 
-            rowId = new StringBuilder().Append("row").Append(Convert.ToInt32(rnd.NextDouble() * max).ToString()).ToString();
+            rowId = new StringBuilder().Append("row").Append(Guid.NewGuid().ToString("N")).ToString();
 
             // Videos get a duration of 0, while images get 6000 ms.
             var result = new MediaObj
@@ -174,7 +181,7 @@ namespace StoreScanConfigurator.Settings
             int max = 2000;
             String rowId = null;
 
-            rowId = new StringBuilder().Append("row").Append(Convert.ToInt32(rnd.NextDouble() * max).ToString()).ToString();
+            rowId = new StringBuilder().Append("row").Append(Guid.NewGuid().ToString("N")).ToString();
 
             var result = new MediaObj
             {
@@ -447,10 +454,10 @@ namespace StoreScanConfigurator.Settings
         private void tbx_HourField_PreviewKeyDown(object sender, KeyEventArgs e)
         {
             var key = e.Key;
-            // Only digit keys, from the top row or the keypad, plus Back and Delete get through.
-            // All other keys, including Tab and the arrows, are swallowed. This handler is shared
-            // by the hour and minute boxes.
-            bool result = ((key >= Key.D0 && key <= Key.D9) || (key >= Key.NumPad0 && key <= Key.NumPad9) || (key == Key.Back || key == Key.Delete));
+            // Only digit keys, from the top row without Shift or the keypad, plus Back and Delete
+            // get through. All other keys, including Tab and the arrows, are swallowed. This
+            // handler is shared by the hour and minute boxes.
+            bool result = ((key >= Key.D0 && key <= Key.D9 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0) || (key >= Key.NumPad0 && key <= Key.NumPad9) || (key == Key.Back || key == Key.Delete));
             if (result)
             {
                 e.Handled = false;

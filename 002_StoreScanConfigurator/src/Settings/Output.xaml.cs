@@ -416,8 +416,9 @@ namespace StoreScanConfigurator.Settings
                 readableFormat.Append("}");
                 readableInfo = readableFormat.ToString();
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                MessageBox.Show(new StringBuilder().Append("An error occurred while building the configuration.\r\n\r\n").Append(ex.Message).ToString());
                 jsonInfo = null;
                 readableInfo = null;
             }
@@ -866,9 +867,12 @@ namespace StoreScanConfigurator.Settings
             }
             catch (Exception ex)
             {
-                // Every failure in this method ends here: it is logged and no message is shown to
-                // the user.
+                // Every failure in this method ends here: it is logged, the temp folder is removed
+                // so the next export starts empty, and the user is told.
                 AppConfig.LogException(ex, "ValidateSettings(");
+                if (Directory.Exists(AppConfig.tempZipPath))
+                    Directory.Delete(AppConfig.tempZipPath, true);
+                MessageBox.Show(new StringBuilder().Append("An error occurred while exporting the configuration.\r\n\r\n").Append(ex.Message).ToString());
             }
         }
 
@@ -1004,8 +1008,8 @@ namespace StoreScanConfigurator.Settings
                 DependencyObject stackEle = null;
                 if (propName == "DNS1" || propName == "DNS2")
                 {
-                    // DNS1 and DNS2 share one checkbox. DNS2 is handled later, so its comparison
-                    // decides the final colour.
+                    // DNS1 and DNS2 share one checkbox. DNS2 is handled later and compares DNS1
+                    // too, so a change to either one decides the final colour.
                     stackEle = LogicalTreeHelper.FindLogicalNode(this.stack_BarcodeSettings, "check_DNS");
                 }
                 else
@@ -1033,7 +1037,7 @@ namespace StoreScanConfigurator.Settings
                                 string strVal = (currVal != null) ? (currVal as string) : null;
                                 string strVal2 = (origVal != null) ? (origVal as string) : null;
 
-                                if (strVal != strVal2)
+                                if (strVal != strVal2 || (propName == "DNS2" && MainWindow._this._workingDeviceConfig.DNS1 != MainWindow._this._originalDeviceConfig.DNS1))
                                 {
                                     checkBox.Foreground = _settingChangedBrush;
                                     checkBox.Background = _settingChangedBrush;
@@ -1192,9 +1196,9 @@ namespace StoreScanConfigurator.Settings
         {
             Key keyPressed = e.Key;
 
-            // Only top-row digits, keypad digits, Backspace and Delete reach the box. Tab and the
-            // arrow keys are swallowed too.
-            if ((keyPressed >= Key.D0 && keyPressed <= Key.D9) || (keyPressed >= Key.NumPad0 && keyPressed <= Key.NumPad9) || keyPressed == Key.Back || keyPressed == Key.Delete)
+            // Only top-row digits without Shift, keypad digits, Backspace and Delete reach the box.
+            // Tab and the arrow keys are swallowed too.
+            if ((keyPressed >= Key.D0 && keyPressed <= Key.D9 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0) || (keyPressed >= Key.NumPad0 && keyPressed <= Key.NumPad9) || keyPressed == Key.Back || keyPressed == Key.Delete)
             {
                 e.Handled = false;
             }
@@ -1428,6 +1432,7 @@ namespace StoreScanConfigurator.Settings
                     System.Drawing.Bitmap barcodeImage = barcode.GetGraphic(2);
 
                     GeneratePDF(path, timestamp, barcodeImage, contents[1]);
+                    barcodeImage.Dispose();
 
                     // Open the save path and select the generated PDF
                     AppConfig.OpenFileExplorer(new StringBuilder().Append(path).Append("StoreScanConfig_").Append(currentTime).Append(".pdf").ToString());

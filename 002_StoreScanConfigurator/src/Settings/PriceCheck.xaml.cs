@@ -132,9 +132,9 @@ namespace StoreScanConfigurator.Settings
         {
             Key key = e.Key;
 
-            // Only the digit keys on both rows, Backspace and Delete pass through. Every other key
-            // is marked handled and dropped.
-            if ((key >= Key.D0 && key <= Key.D9) ||
+            // Only the digit keys on both rows (the top row without Shift), Backspace and Delete
+            // pass through. Every other key is marked handled and dropped.
+            if ((key >= Key.D0 && key <= Key.D9 && (Keyboard.Modifiers & ModifierKeys.Shift) == 0) ||
                 (key >= Key.NumPad0 && key <= Key.NumPad9) ||
                 key == Key.Back ||
                 key == Key.Delete)
