@@ -112,7 +112,6 @@ namespace StoreScanConfigurator.Settings
             {
                 Random rnd = new Random();
                 int key = rnd.Next(0, 2000);
-                int max = 2000;
                 String rowId = null;
 
                 SlideEntry se = null;
@@ -153,7 +152,6 @@ namespace StoreScanConfigurator.Settings
         {
             Random rnd = new Random();
             int key = rnd.Next(0, 2000);
-            int max = 2000;
             String rowId = null;
 
             rowId = new StringBuilder().Append("row").Append(Guid.NewGuid().ToString("N")).ToString();
@@ -178,7 +176,6 @@ namespace StoreScanConfigurator.Settings
         {
             Random rnd = new Random();
             int key = rnd.Next(0, 2000);
-            int max = 2000;
             String rowId = null;
 
             rowId = new StringBuilder().Append("row").Append(Guid.NewGuid().ToString("N")).ToString();

@@ -732,7 +732,7 @@ namespace StoreScanConfigurator.Settings
                             {
                                 // Video lines carry ",seconds" taken from the slide's duration
                                 // box, a length such as "12.48" rounded to whole seconds.
-                                // Non-numeric text throws here, and the outer catch only logs it.
+                                // Non-numeric text throws here, and the outer catch reports it.
                                 vidDuration = Convert.ToInt32(Convert.ToDouble(aSlide.tbx_Duration.Text));
                                 indexFileBuilder.Append(aSlide._fileInfo.Name).Append(",").Append(vidDuration).Append("\r\n");
                             }
