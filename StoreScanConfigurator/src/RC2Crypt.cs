@@ -53,11 +53,9 @@ namespace StoreScanConfigurator
             RC2.Key = key;
             RC2.IV = _vector;
 
-            byte[] decrypted;
-
             using (ICryptoTransform decrypt = RC2.CreateDecryptor())
             {
-                using (var memoryStream = new MemoryStream(Convert.FromBase64String(encryptedText)))
+                using (var memoryStream = new MemoryStream(cipherBytes))
                 {
                     using (var cryptoStream = new CryptoStream(memoryStream, decrypt, CryptoStreamMode.Read))
                     {
@@ -66,7 +64,6 @@ namespace StoreScanConfigurator
                             plainText = streamReader.ReadToEnd();
                         }
                     }
-                    decrypted = memoryStream.ToArray();
                 }
             }
 

@@ -126,11 +126,10 @@ namespace StoreScanConfigurator.App_Code {
             string stringList = null;
             if (list != null) {
                 for (int i = 0, n = list.Count; i < n; i++) {
-                    int index = i;
-                    if (index > 0) {
+                    if (i > 0) {
                         stringList += delimiter;
                     }
-                    stringList += list[index];
+                    stringList += list[i];
                 }
             }
             return stringList;
@@ -232,7 +231,6 @@ namespace StoreScanConfigurator.App_Code {
         /// slight bias. An empty charset throws DivideByZeroException.
         /// </summary>
         public static string GetRandomString(int length, string charSet) {
-            string chars = charSet;
             char[] charsetArray = new char[length];
             using (RandomNumberGenerator random = RandomNumberGenerator.Create()) {
                 byte[] buffer = new byte[4];
@@ -240,7 +238,7 @@ namespace StoreScanConfigurator.App_Code {
                     random.GetBytes(buffer);
                     // The uint cast keeps the modulo non-negative, so the index always falls
                     // inside the charset.
-                    charsetArray[i] = chars[(int)(BitConverter.ToUInt32(buffer, 0) % (uint)chars.Length)];
+                    charsetArray[i] = charSet[(int)(BitConverter.ToUInt32(buffer, 0) % (uint)charSet.Length)];
                 }
             }
 

@@ -110,14 +110,11 @@ namespace StoreScanConfigurator.Settings
             int mediaCount = AppConfig.slideshowMediaList.Count;
             if (mediaCount > 0)
             {
-                Random rnd = new Random();
-                int key = rnd.Next(0, 2000);
                 String rowId = null;
 
                 SlideEntry se = null;
-                for (int x = 0; x < mediaCount; x++)
+                for (int index = 0; index < mediaCount; index++)
                 {
-                    int index = x;
                     // The row id is "row" followed by a new GUID's digits. It is used both as
                     // the entry's Name and as the remove button's Tag, which is how RemoveSlide
                     // finds the entry.
@@ -150,11 +147,7 @@ namespace StoreScanConfigurator.Settings
 
         private void AddVideoToSlideshow(String filePath)
         {
-            Random rnd = new Random();
-            int key = rnd.Next(0, 2000);
-            String rowId = null;
-
-            rowId = new StringBuilder().Append("row").Append(Guid.NewGuid().ToString("N")).ToString();
+            String rowId = new StringBuilder().Append("row").Append(Guid.NewGuid().ToString("N")).ToString();
 
             // Videos get a duration of 0, while images get 6000 ms.
             var result = new MediaObj
@@ -174,11 +167,7 @@ namespace StoreScanConfigurator.Settings
 
         private void AddImageToSlideshow(String filePath)
         {
-            Random rnd = new Random();
-            int key = rnd.Next(0, 2000);
-            String rowId = null;
-
-            rowId = new StringBuilder().Append("row").Append(Guid.NewGuid().ToString("N")).ToString();
+            String rowId = new StringBuilder().Append("row").Append(Guid.NewGuid().ToString("N")).ToString();
 
             var result = new MediaObj
             {

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Text;
 using System.Windows;
 using System.Windows.Controls;
@@ -118,8 +117,7 @@ namespace StoreScanConfigurator.Settings
                 // appended to in click order.
                 for (int i = 0; i < _selectedSettings.Count; i++)
                 {
-                    int j = i;
-                    string settingField = _selectedSettings[j].Replace("check_", "");
+                    string settingField = _selectedSettings[i].Replace("check_", "");
 
                     switch (settingField)
                     {
@@ -468,16 +466,16 @@ namespace StoreScanConfigurator.Settings
             double xImagePNGHeight = ((double)xImage.PixelHeight * 72 / xImage.HorizontalResolution);
 
             // The image is centred horizontally with its top edge 100 pt down the page.
-            gfx.DrawImage(xImage, ((double)page.Width - xImagePNGWidth) / 2, (double)100.0, xImagePNGWidth, xImagePNGHeight);
+            gfx.DrawImage(xImage, ((double)page.Width - xImagePNGWidth) / 2, 100.0, xImagePNGWidth, xImagePNGHeight);
 
             double readableJsonWidth = (double)page.Width - ((double)margins.Left + (double)margins.Right);
 
             // On a Letter page (612 x 792 pt) the rule sits at y = 280, 10 pt above the text
             // block. It ends at x = 612 - 40 = 572.
-            gfx.DrawLine(PdfSharp.Drawing.XPens.Black, (double)margins.Left, (double)(290.0 - 10.0), (double)page.Width - ((double)margins.Left + (double)margins.Right), (double)(290.0 - 10.0));
+            gfx.DrawLine(PdfSharp.Drawing.XPens.Black, (double)margins.Left, (290.0 - 10.0), (double)page.Width - ((double)margins.Left + (double)margins.Right), (290.0 - 10.0));
             // The text box starts at y = 290 and is 572 pt wide and 792 - 290 - 20 = 482 pt tall.
             // Text beyond that height is not drawn.
-            PdfSharp.Drawing.XRect rectTxt = new PdfSharp.Drawing.XRect((double)margins.Left, (double)290.0, readableJsonWidth, (double)page.Height - (double)290.0 - (double)margins.Bottom);
+            PdfSharp.Drawing.XRect rectTxt = new PdfSharp.Drawing.XRect((double)margins.Left, 290.0, readableJsonWidth, (double)page.Height - 290.0 - (double)margins.Bottom);
             gfx.DrawRectangle(PdfSharp.Drawing.XPens.Transparent, rectTxt);
 
             format.Alignment = PdfSharp.Drawing.XStringAlignment.Near;
@@ -487,7 +485,7 @@ namespace StoreScanConfigurator.Settings
             // 772. The rule above it is drawn at y = 760.
             PdfSharp.Drawing.XRect rectFooter = new PdfSharp.Drawing.XRect((double)margins.Left, (double)page.Height - (double)margins.Bottom - 10.0, (double)page.Width - ((double)margins.Left + (double)margins.Right), 10.0);
             gfx.DrawRectangle(PdfSharp.Drawing.XPens.Transparent, rectFooter);
-            gfx.DrawLine(PdfSharp.Drawing.XPens.Black, (double)margins.Left, (double)page.Height - (double)margins.Bottom - (double)12, (double)page.Width - ((double)margins.Left + (double)margins.Right), (double)page.Height - (double)margins.Bottom - (double)12);
+            gfx.DrawLine(PdfSharp.Drawing.XPens.Black, (double)margins.Left, (double)page.Height - (double)margins.Bottom - 12, (double)page.Width - ((double)margins.Left + (double)margins.Right), (double)page.Height - (double)margins.Bottom - 12);
             PdfSharp.Drawing.XStringFormat formatFooter = new PdfSharp.Drawing.XStringFormat();
             formatFooter.Alignment = PdfSharp.Drawing.XStringAlignment.Near;
             formatFooter.LineAlignment = PdfSharp.Drawing.XLineAlignment.Near;
@@ -708,10 +706,8 @@ namespace StoreScanConfigurator.Settings
                     {
                         int count = slideListItems.Count;
                         SlideEntry aSlide = null;
-                        int i = 0;
-                        for (int j = 0; j < count; j++)
+                        for (int i = 0; i < count; i++)
                         {
-                            i = j;
                             aSlide = (SlideEntry)slideListItems[i];
                             vidDuration = 0;
 
@@ -769,8 +765,7 @@ namespace StoreScanConfigurator.Settings
 
                     if (indexFileBuilder.Length > 0)
                     {
-                        string sIndexFile = null;
-                        sIndexFile = "ss_index.txt";
+                        string sIndexFile = "ss_index.txt";
 
                         // A blank gap and an "Updated" stamp in local time close the index file.
                         indexFileBuilder.Append("\r\n\r\n").Append("Updated ").Append(DateTime.Now.ToString("MM/dd/yyyy hh:mm tt"));
@@ -1118,11 +1113,10 @@ namespace StoreScanConfigurator.Settings
         {
             if (date.HasValue)
             {
-                DateTime? tmpDate = date;
                 // The default DateTime value counts as "no date" and leaves the picker unchanged.
-                if (date != null && tmpDate.Value != new DateTime().Date)
+                if (date != null && date.Value != new DateTime().Date)
                 {
-                    date_UpdateDate.SelectedDate = tmpDate;
+                    date_UpdateDate.SelectedDate = date;
                 }
             }
 
