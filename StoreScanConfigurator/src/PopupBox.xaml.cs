@@ -61,11 +61,11 @@ namespace StoreScanConfigurator
             sb.Duration = new Duration(TimeSpan.FromSeconds(0.25));
             // Starts from 1 regardless of current opacity, so hiding mid fade-in jumps to full
             // before fading.
-            var fadeInAnimation = new DoubleAnimation(1, 0, sb.Duration);
-            fadeInAnimation.DecelerationRatio = 0.2;
-            sb.Children.Add(fadeInAnimation);
-            Storyboard.SetTarget(fadeInAnimation, this);
-            Storyboard.SetTargetProperty(fadeInAnimation, new PropertyPath(UIElement.OpacityProperty));
+            var fadeOutAnimation = new DoubleAnimation(1, 0, sb.Duration);
+            fadeOutAnimation.DecelerationRatio = 0.2;
+            sb.Children.Add(fadeOutAnimation);
+            Storyboard.SetTarget(fadeOutAnimation, this);
+            Storyboard.SetTargetProperty(fadeOutAnimation, new PropertyPath(UIElement.OpacityProperty));
             sb.Completed += Sb_Completed;
             sb.Begin();
         }

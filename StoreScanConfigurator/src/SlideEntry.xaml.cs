@@ -130,8 +130,8 @@ namespace StoreScanConfigurator
 
         private void btn_RemoveSlide_Click(object sender, RoutedEventArgs e)
         {
-            string path = (sender as Button).Tag as string;
-            MainWindow._this._graphics.RemoveSlide(path);
+            string rowId = (sender as Button).Tag as string;
+            MainWindow._this._graphics.RemoveSlide(rowId);
         }
 
         private void UserControl_PreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)

@@ -59,9 +59,9 @@ namespace StoreScanConfigurator.Settings
         /// Alpha is dropped, so only six hex digits come out. For example, R=255, G=128, B=0 gives
         /// "FF8000", or "#FF8000" when the hash tag is included.
         /// </summary>
-        private static String HexConverter(System.Drawing.Color c, bool includeHastag)
+        private static String HexConverter(System.Drawing.Color c, bool includeHashTag)
         {
-            if (includeHastag)
+            if (includeHashTag)
             {
                 return new StringBuilder().Append("#")
                 .Append(c.R.ToString("X2"))

@@ -65,19 +65,19 @@ namespace StoreScanConfigurator.Settings
             {
 
                 // The list is copied, so changes here never alter MainWindow's own list.
-                string[] rebNames = new string[MainWindow._this._checkedSettingsForPayload.Count];
-                MainWindow._this._checkedSettingsForPayload.CopyTo(rebNames);
-                _checkedSettingsForPayload = rebNames.ToList<string>();
+                string[] checkedNames = new string[MainWindow._this._checkedSettingsForPayload.Count];
+                MainWindow._this._checkedSettingsForPayload.CopyTo(checkedNames);
+                _checkedSettingsForPayload = checkedNames.ToList<string>();
 
                 //consider _checkedSettingsForPayload as user settings. 
                 CheckBox checkBox = null;
                 DependencyObject stackEle = null;
 
-                foreach (string chechId in _checkedSettingsForPayload)
+                foreach (string checkId in _checkedSettingsForPayload)
                 {
                     // Entries are looked up by x:Name. A name with no matching checkbox is skipped
                     // silently.
-                    stackEle = LogicalTreeHelper.FindLogicalNode(this.stack_BarcodeSettings, chechId);
+                    stackEle = LogicalTreeHelper.FindLogicalNode(this.stack_BarcodeSettings, checkId);
 
                     if (stackEle != null)
                     {
